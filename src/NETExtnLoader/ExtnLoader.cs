@@ -39,8 +39,8 @@ namespace NETExtnLoader
             {
                 // LoadFile loads by exact path. Its dependencies are not probed in that folder,
                 // which is why the resolver above is needed.
-                Assembly letter = Assembly.LoadFile(path);
-                Type[] classes = letter.GetExportedTypes();
+                Assembly assembly = Assembly.LoadFile(path);
+                Type[] classes = assembly.GetExportedTypes();
                 foreach (var c in classes)
                 {
                     // Type.GUID is the GuidAttribute value when present, otherwise a generated
@@ -85,8 +85,8 @@ namespace NETExtnLoader
 
             using (AssemblyResolveHelper resolver = new AssemblyResolveHelper(Path.GetDirectoryName(path)))
             {
-                Assembly letter = Assembly.LoadFile(path);
-                Type[] classes = letter.GetExportedTypes();
+                Assembly assembly = Assembly.LoadFile(path);
+                Type[] classes = assembly.GetExportedTypes();
                 foreach (var c in classes)
                 {
                     String classProgId;
