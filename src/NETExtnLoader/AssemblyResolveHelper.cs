@@ -25,8 +25,7 @@ namespace NETExtnLoader
         {
             String assemblyFileName = args.Name.Split(',').First() + ".dll";
             String potentialAssemblyLocation = Path.Combine(assemblySearchLocation, assemblyFileName);
-            Boolean exist = File.Exists(potentialAssemblyLocation);
-            if (exist)
+            if (File.Exists(potentialAssemblyLocation))
             {
                 AssemblyName readVersion = AssemblyName.GetAssemblyName(potentialAssemblyLocation);
                 // A file with the right name but a different version, culture or key is skipped,

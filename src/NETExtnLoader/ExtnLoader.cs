@@ -27,8 +27,7 @@ namespace NETExtnLoader
             }
 
             Guid parsed;
-            Boolean success = Guid.TryParse(guid, out parsed);
-            if (!success)
+            if (!Guid.TryParse(guid, out parsed))
             {
                 return null;
             }
@@ -55,8 +54,7 @@ namespace NETExtnLoader
                         // Any failure in construction or unwrapping returns null to the native
                         // caller instead of an exception.
                         ObjectHandle handle = Activator.CreateComInstanceFrom(path, c.FullName);
-                        Object result = handle.Unwrap();
-                        return result;
+                        return handle.Unwrap();
                     }
                     catch
                     {
@@ -110,8 +108,7 @@ namespace NETExtnLoader
                     try
                     {
                         ObjectHandle handle = Activator.CreateComInstanceFrom(path, c.FullName);
-                        Object result = handle.Unwrap();
-                        return result;
+                        return handle.Unwrap();
                     }
                     catch
                     {
