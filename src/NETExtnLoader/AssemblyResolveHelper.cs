@@ -27,10 +27,10 @@ namespace NETExtnLoader
             String potentialAssemblyLocation = Path.Combine(assemblySearchLocation, assemblyFileName);
             if (File.Exists(potentialAssemblyLocation))
             {
-                AssemblyName readVersion = AssemblyName.GetAssemblyName(potentialAssemblyLocation);
+                AssemblyName potentialAssemblyName = AssemblyName.GetAssemblyName(potentialAssemblyLocation);
                 // A file with the right name but a different version, culture or key is skipped,
                 // and null lets other handlers or the failure proceed.
-                if (readVersion.FullName == args.Name)
+                if (potentialAssemblyName.FullName == args.Name)
                 {
                     return Assembly.LoadFile(potentialAssemblyLocation);
                 }
